@@ -5,8 +5,8 @@ using UnityEditor.Modules;
 namespace UnityEditor.iOS
 {
     /// <summary>
-    /// Registers the iOS platform with the editor; only the build postprocessor is supplied,
-    /// settings and preference extensions are absent.
+    /// Registers the iOS platform with the editor; the build postprocessor and the preference
+    /// extension are supplied, the settings extension is absent.
     /// </summary>
     class TargetExtension : IPlatformSupportModule
     {
@@ -26,7 +26,7 @@ namespace UnityEditor.iOS
 
         public IPreferenceWindowExtension CreatePreferenceWindowExtension()
         {
-            return null;
+            return new iOSPreferenceWindowExtension();
         }
     }
 }

@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEditor;
+using UnityEditor.iOS;
+using Xunit;
+
+public class iOSTests
+{
+    /// <summary>
+    /// Runs actions in the stand-in editor and returns what it printed.
+    /// </summary>
+    internal static string Run(params string[] actions)
+    {
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            foreach (string action in actions)
+                Host.Do(action);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    static int Helper(int srcPort)
+    {
+        return ScriptableSingleton<ExtensionData>.instance.iproxies.Single(p => p.srcPort == srcPort).pid;
+    }
+
+    static bool Running(int pid)
+    {
+        try
+        {
+            return !Process.GetProcessById(pid).HasExited;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
+    [Fact]
+    public void RegistrationGivesPostprocessorAndPreferences()
+    {
+        var module = Host.modules.Single(m => m.TargetName == "iOS");
+        Assert.IsType<iOSBuildPostprocessor>(module.CreateBuildPostprocessor());
+        Assert.IsType<iOSPreferenceWindowExtension>(module.CreatePreferenceWindowExtension());
+        Assert.Null(module.CreateSettingsEditorExtension());
+    }
+
+    [Fact]
+    public void BuildWritesXcodeProjectFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "iOSBuild");
+        Run("build iOS " + folder + " Acme Game");
+        Assert.Contains("<string>com.Acme.Game</string>", File.ReadAllText(Path.Combine(folder, "Info.plist")));
+        Assert.True(File.Exists(Path.Combine(folder, "Player.xcodeproj/project.pbxproj")));
+        Assert.Equal("Game", File.ReadAllText(Path.Combine(folder, "Data/mainData")));
+    }
+
+    [Fact]
+    public void BuildAndRunOpensXcodeOnlyWhenInstalled()
+    {
+        string build = "build iOS " + Path.Combine(Path.GetTempPath(), "iOSRun") + " Acme Game AutoRunPlayer";
+        string output = Run(build);
+        Assert.DoesNotContain("Error", output);
+        Assert.DoesNotContain("Exception", output);
+        Environment.SetEnvironmentVariable("NO_XCODE", "1");
+        try
+        {
+            Assert.Contains("Error: Xcode is not installed", Run(build));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("NO_XCODE", null);
+        }
+    }
+
+    [Fact]
+    public void RemoteForwardingStartsAndStopsOnlyItsOwnPair()
+    {
+        Run("player", "remote on");
+        int remote = Helper(7202), player = Helper(55000);
+        Assert.Equal("unityiproxy", Process.GetProcessById(remote).ProcessName);
+        Run("remote off");
+        Assert.False(Running(remote));
+        Assert.True(Running(player));
+        Assert.DoesNotContain(ScriptableSingleton<ExtensionData>.instance.iproxies, p => p.srcPort == 7202);
+        Run("remote off");
+        Assert.True(Running(player));
+    }
+
+    [Fact]
+    public void PlayerRelaunchReplacesHelperButNeverKillsAnotherProcess()
+    {
+        Run("player");
+        int first = Helper(55000);
+        Run("player");
+        Assert.False(Running(first));
+        Assert.True(Running(Helper(55000)));
+
+        var other = Process.Start("sleep", "30");
+        var iproxies = ScriptableSingleton<ExtensionData>.instance.iproxies;
+        iproxies.RemoveAll(p => p.srcPort == 7202);
+        iproxies.Add(new IProxyProcess(other.Id, 7202, 7201));
+        Run("remote on", "remote off");
+        Assert.True(Running(other.Id));
+        other.Kill();
+    }
+
+    [Fact]
+    public void PreferenceDefaultsOnAndTogglesIntoEditorPrefs()
+    {
+        Assert.Contains("[x] iOS Xcode 4.x support", Run("prefs iOS", "show"));
+        Run("toggle iOS Xcode 4.x support");
+        Assert.False(EditorPrefs.GetBool("Xcode4Support", true));
+        Assert.Contains("[ ] iOS Xcode 4.x support", Run("prefs iOS", "show"));
+        Run("toggle iOS Xcode 4.x support");
+        Assert.True(EditorPrefs.GetBool("Xcode4Support", false));
+    }
+}
