@@ -90,7 +90,7 @@ public static class Host
         }
         catch (Exception e)
         {
-            Console.WriteLine("Exception: " + (e.InnerException ?? e));
+            Console.WriteLine("Exception: " + (e.InnerException ?? e).ToString().Split('\n')[0]);
         }
         typeLabel = clickLabel = toggleLabel = null;
         selectRow = -1;
@@ -117,11 +117,12 @@ public static class Host
         args.options = words.Length > 4 ? (BuildOptions)Enum.Parse(typeof(BuildOptions), words[4]) : BuildOptions.None;
         args.usedClassRegistry = new RuntimeClassRegistry();
         FileUtil.DeleteFileOrDirectory(args.stagingArea);
+        Directory.CreateDirectory(Path.GetDirectoryName(args.installPath));
         Directory.CreateDirectory(args.stagingAreaDataManaged);
         File.WriteAllText(Path.Combine(args.stagingAreaData, "mainData"), args.productName);
         EditorUserBuildSettings.SetBuildLocation(target, args.installPath);
         postprocessor.PostProcess(args);
-        Console.WriteLine("Built " + args.installPath);
+        Console.WriteLine("Build finished: " + args.installPath);
         if ((args.options & BuildOptions.AutoRunPlayer) != 0)
         {
             BuildLaunchPlayerArgs launchArgs = new BuildLaunchPlayerArgs();
@@ -139,7 +140,7 @@ public static class Host
 
     /// <summary>
     /// One OnGUI pass of the topmost window: the last utility window shown, else the open settings or
-    /// preferences. An exception in it is logged and the editor goes on.
+    /// preferences. An exception in it is logged by Do and the editor goes on.
     /// </summary>
     static void Pass(string input)
     {
@@ -153,20 +154,13 @@ public static class Host
         done = null;
         GUI.enabled = true;
         Event.current.type = showing ? EventType.Repaint : EventType.Layout;
-        try
+        IPreferenceWindowExtension prefs = window as IPreferenceWindowExtension;
+        if (prefs == null)
+            window.GetType().GetMethod("OnGUI").Invoke(window, null);
+        else if (prefs.HasExternalApplications())
         {
-            IPreferenceWindowExtension prefs = window as IPreferenceWindowExtension;
-            if (prefs == null)
-                window.GetType().GetMethod("OnGUI").Invoke(window, null);
-            else if (prefs.HasExternalApplications())
-            {
-                prefs.ShowExternalApplications();
-                prefs.WritePreferences();
-            }
-        }
-        catch (Exception e)
-        {
-            Console.WriteLine("Exception: " + (e.InnerException ?? e));
+            prefs.ShowExternalApplications();
+            prefs.WritePreferences();
         }
         if (input != null && done != input)
             Console.WriteLine("No enabled control " + input);

@@ -83,7 +83,7 @@ namespace UnityEditor.BB10
                     teste.authorId = results[2].Trim();
                     // Keeps only the date from an ISO-style timestamp, e.g. "2014-01-31T12:00:00"
                     // gives "2014-01-31".
-                    teste.packageExpiration = results[3].Split('T')[0];
+                    teste.packageExpiration = results[3].Trim().Split('T')[0];
 
                     teste.devicePINs = results[4].Split(',');
                     for (int i = 0; i < teste.devicePINs.Length; i++)
@@ -610,7 +610,7 @@ namespace UnityEditor.BB10
 
 	internal class BB10BuildPostprocessor : UnityEditor.Modules.IBuildPostprocessor
 	{
-		public void LaunchPlayer(UnityEditor.Modules.BuildLaunchPlayerArgs args) { BB10Utilities.launchBarPackage(FileUtil.UnityGetFileName(args.installPath), args.installPath); }
+		public void LaunchPlayer(UnityEditor.Modules.BuildLaunchPlayerArgs args) { BB10Utilities.launchBarPackage(FileUtil.UnityGetFileName(args.installPath), Path.GetDirectoryName(args.installPath)); }
 		public void PostProcess(UnityEditor.Modules.BuildPostProcessArgs args) { PostProcessBB10Player.PostProcess(args.target, args.stagingAreaData, args.stagingArea, args.stagingAreaDataManaged, args.playerPackage, args.installPath, args.companyName, args.productName, args.options); }
 		public bool SupportsInstallInBuildFolder() { return false; }
 		public string GetExtension() { return "bar";  }
@@ -734,9 +734,9 @@ namespace UnityEditor.BB10
 			}
 			GUILayout.BeginVertical();
 			addedPIN = GUILayout.TextField(addedPIN);
+			GUI.enabled = false;
 			if (!String.IsNullOrEmpty(addedPIN))
 			{
-				GUI.enabled = false;
 				// A PIN must be exactly 8 hex digits, the same form GetDebugTokenDetails produces.
 				// Otherwise the Add button below is disabled.
 				if (!isHex(addedPIN) || addedPIN.Length != 8)
