@@ -8,38 +8,21 @@ using Xunit;
 
 public class iOSTests
 {
-    /// <summary>
-    /// Runs actions in the stand-in editor and returns what it printed.
-    /// </summary>
-    internal static string Run(params string[] actions)
-    {
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            foreach (string action in actions)
-                Host.Do(action);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     static int Helper(int srcPort)
     {
         return ScriptableSingleton<ExtensionData>.instance.iproxies.Single(p => p.srcPort == srcPort).pid;
     }
 
+    /// <summary>
+    /// A helper that has exited but is not reaped yet counts as ended.
+    /// </summary>
     static bool Running(int pid)
     {
         try
         {
-            return !Process.GetProcessById(pid).HasExited;
+            return File.ReadAllText("/proc/" + pid + "/stat").Split(')')[1][1] != 'Z';
         }
-        catch (ArgumentException)
+        catch (IOException)
         {
             return false;
         }
@@ -58,7 +41,7 @@ public class iOSTests
     public void BuildWritesXcodeProjectFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), "iOSBuild");
-        Run("build iOS " + folder + " Acme Game");
+        StandInEditor.Run("build iOS " + folder + " Acme Game");
         Assert.Contains("<string>com.Acme.Game</string>", File.ReadAllText(Path.Combine(folder, "Info.plist")));
         Assert.True(File.Exists(Path.Combine(folder, "Player.xcodeproj/project.pbxproj")));
         Assert.Equal("Game", File.ReadAllText(Path.Combine(folder, "Data/mainData")));
@@ -68,13 +51,13 @@ public class iOSTests
     public void BuildAndRunOpensXcodeOnlyWhenInstalled()
     {
         string build = "build iOS " + Path.Combine(Path.GetTempPath(), "iOSRun") + " Acme Game AutoRunPlayer";
-        string output = Run(build);
+        string output = StandInEditor.Run(build);
         Assert.DoesNotContain("Error", output);
         Assert.DoesNotContain("Exception", output);
         Environment.SetEnvironmentVariable("NO_XCODE", "1");
         try
         {
-            Assert.Contains("Error: Xcode is not installed", Run(build));
+            Assert.Contains("Error: Xcode is not installed", StandInEditor.Run(build));
         }
         finally
         {
@@ -85,23 +68,23 @@ public class iOSTests
     [Fact]
     public void RemoteForwardingStartsAndStopsOnlyItsOwnPair()
     {
-        Run("player", "remote on");
+        StandInEditor.Run("player", "remote on");
         int remote = Helper(7202), player = Helper(55000);
         Assert.Equal("unityiproxy", Process.GetProcessById(remote).ProcessName);
-        Run("remote off");
+        StandInEditor.Run("remote off");
         Assert.False(Running(remote));
         Assert.True(Running(player));
         Assert.DoesNotContain(ScriptableSingleton<ExtensionData>.instance.iproxies, p => p.srcPort == 7202);
-        Run("remote off");
+        StandInEditor.Run("remote off");
         Assert.True(Running(player));
     }
 
     [Fact]
     public void PlayerRelaunchReplacesHelperButNeverKillsAnotherProcess()
     {
-        Run("player");
+        StandInEditor.Run("player");
         int first = Helper(55000);
-        Run("player");
+        StandInEditor.Run("player");
         Assert.False(Running(first));
         Assert.True(Running(Helper(55000)));
 
@@ -109,7 +92,7 @@ public class iOSTests
         var iproxies = ScriptableSingleton<ExtensionData>.instance.iproxies;
         iproxies.RemoveAll(p => p.srcPort == 7202);
         iproxies.Add(new IProxyProcess(other.Id, 7202, 7201));
-        Run("remote on", "remote off");
+        StandInEditor.Run("remote on", "remote off");
         Assert.True(Running(other.Id));
         other.Kill();
     }
@@ -117,11 +100,11 @@ public class iOSTests
     [Fact]
     public void PreferenceDefaultsOnAndTogglesIntoEditorPrefs()
     {
-        Assert.Contains("[x] iOS Xcode 4.x support", Run("prefs iOS", "show"));
-        Run("toggle iOS Xcode 4.x support");
+        Assert.Contains("[x] iOS Xcode 4.x support", StandInEditor.Run("prefs iOS", "show"));
+        StandInEditor.Run("toggle iOS Xcode 4.x support");
         Assert.False(EditorPrefs.GetBool("Xcode4Support", true));
-        Assert.Contains("[ ] iOS Xcode 4.x support", Run("prefs iOS", "show"));
-        Run("toggle iOS Xcode 4.x support");
+        Assert.Contains("[ ] iOS Xcode 4.x support", StandInEditor.Run("prefs iOS", "show"));
+        StandInEditor.Run("toggle iOS Xcode 4.x support");
         Assert.True(EditorPrefs.GetBool("Xcode4Support", false));
     }
 }
