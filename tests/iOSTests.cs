@@ -10,7 +10,17 @@ public class iOSTests
 {
     static int Helper(int srcPort)
     {
-        return ScriptableSingleton<ExtensionData>.instance.iproxies.Single(p => p.srcPort == srcPort).pid;
+        return Started(ScriptableSingleton<ExtensionData>.instance.iproxies.Single(p => p.srcPort == srcPort).pid, "unityiproxy");
+    }
+
+    /// <summary>
+    /// Waits until the process runs its program: until then it has the name of the one that started it.
+    /// </summary>
+    static int Started(int pid, string name)
+    {
+        for (int i = 0; i < 100 && Process.GetProcessById(pid).ProcessName != name; i++)
+            System.Threading.Thread.Sleep(10);
+        return pid;
     }
 
     /// <summary>
@@ -91,7 +101,7 @@ public class iOSTests
         var other = Process.Start("sleep", "30");
         var iproxies = ScriptableSingleton<ExtensionData>.instance.iproxies;
         iproxies.RemoveAll(p => p.srcPort == 7202);
-        iproxies.Add(new IProxyProcess(other.Id, 7202, 7201));
+        iproxies.Add(new IProxyProcess(Started(other.Id, "sleep"), 7202, 7201));
         StandInEditor.Run("remote on", "remote off");
         Assert.True(Running(other.Id));
         other.Kill();
