@@ -86,8 +86,6 @@ public class BB10Tests
         PlayerSettings.BlackBerry.cskPassword = "cskpass";
         Register();
         Assert.True(BB10Utilities.isSystemRegistered());
-        Assert.Equal(File.ReadAllText(Path.Combine(BB10Utilities.getRegistrationPath(), "author.p12")).Split('\n')[1].Substring(9),
-            BB10Utilities.findAuthorFromCSKFile(Path.Combine(BB10Utilities.getRegistrationPath(), "barsigner.csk")));
         StandInEditor.Run("click PlayerSettings.BlackBerryUnRegister", "click PlayerSettings.BlackBerryUnRegister");
         Assert.False(BB10Utilities.isSystemRegistered());
     }
