@@ -84,6 +84,11 @@ public class BB10Tests
         Assert.False(BB10Utilities.isSystemRegistered());
 
         PlayerSettings.BlackBerry.cskPassword = "cskpass";
+        string path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", root);
+        string withoutJava = Register();
+        Environment.SetEnvironmentVariable("PATH", path);
+        Assert.DoesNotContain("RegistrationSuccess", withoutJava);
         Register();
         Assert.True(BB10Utilities.isSystemRegistered());
         StandInEditor.Run("click PlayerSettings.BlackBerryUnRegister", "click PlayerSettings.BlackBerryUnRegister");
@@ -117,6 +122,8 @@ public class BB10Tests
         Assert.Equal("Jane Dev", PlayerSettings.BlackBerry.tokenAuthor);
         Assert.Equal(PlayerSettings.BlackBerry.tokenAuthorId, PlayerSettings.BlackBerry.authorId);
         Assert.Equal(DateTime.UtcNow.AddDays(30).ToString("yyyy-MM-dd"), PlayerSettings.BlackBerry.tokenExpires);
+        File.WriteAllText(token, "not a bar");
+        Assert.Contains("<Add>", StandInEditor.Run("click PlayerSettings.BlackBerryCreateToken", "show"));
     }
 
     [Fact]
@@ -140,6 +147,8 @@ public class BB10Tests
         PlayerSettings.BlackBerry.devicePassword = "devpass";
         StandInEditor.Run("click PlayerSettings.BlackBerryUploadToken");
         Assert.Equal(File.ReadAllBytes(token), File.ReadAllBytes(Path.Combine(device, "debugtoken.bar")));
+        File.WriteAllText(token, "not a bar");
+        Assert.DoesNotContain("Exception", StandInEditor.Run("click PlayerSettings.BlackBerryRenewToken"));
     }
 
     [Fact]
@@ -180,6 +189,10 @@ public class BB10Tests
         StandInEditor.Run("panel " + bar, "click PlayerSettings.BlackBerryUploadBar");
         Assert.Equal("Archive-Manifest-Version: 1.5\nPackage-Author: Jane Dev\nPackage-Author-Id: " + PlayerSettings.BlackBerry.tokenAuthorId + "\nPackage-Type: application\n", Manifest(bar));
         Assert.True(File.Exists(Path.Combine(device, "apps/made/app.bar")));
+        string spaced = Path.Combine(root, "made bar.bar");
+        File.Copy(bar, spaced);
+        StandInEditor.Run("panel " + spaced, "click PlayerSettings.BlackBerryUploadBar");
+        Assert.True(File.Exists(Path.Combine(device, "apps/made bar/app.bar")));
     }
 
     [Fact]

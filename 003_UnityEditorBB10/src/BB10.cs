@@ -37,9 +37,9 @@ namespace UnityEditor.BB10
 
 		public static BarDetails GetDebugTokenDetails(string path)
 		{
-			// The packager runs in the token's own directory and gets only the file name, so paths
-			// with spaces are never passed on the command line.
-			string response = ExecuteSystemProcess(packager_exe, "-listmanifest "+Path.GetFileName(path), Path.GetDirectoryName(path));
+			// The packager runs in the token's own directory and gets only the file name, quoted so
+			// that a name with spaces stays one argument.
+			string response = ExecuteSystemProcess(packager_exe, "-listmanifest \""+Path.GetFileName(path)+"\"", Path.GetDirectoryName(path));
 			BarDetails teste = new BarDetails();
 			teste.isValid = isValidResponse(response, true);
 			if(teste.isValid)
@@ -156,7 +156,7 @@ namespace UnityEditor.BB10
 
 			// The same CSK password is passed as both -cskpass and -storepass through {0}. Each
 			// PIN becomes its own "-devicepin" argument, and an empty pin list adds none.
-			string response = ExecuteSystemProcess(tokenrequest_exe, String.Format("-cskpass {0} -storepass {0} {1} {2} ", PlayerSettings.BlackBerry.cskPassword, devicePins, Path.GetFileName(debugTokenPath)), Path.GetDirectoryName(debugTokenPath), true, "Creating Debug Token", "Communicating with BlackBerry");
+			string response = ExecuteSystemProcess(tokenrequest_exe, String.Format("-cskpass {0} -storepass {0} {1} \"{2}\" ", PlayerSettings.BlackBerry.cskPassword, devicePins, Path.GetFileName(debugTokenPath)), Path.GetDirectoryName(debugTokenPath), true, "Creating Debug Token", "Communicating with BlackBerry");
 			bool success = isValidResponse(response, true);
 			if (success)
 			{
@@ -170,9 +170,13 @@ namespace UnityEditor.BB10
 
 		public static void RenewDebugToken(string debugToken)
 		{
-			// Reuses the existing token's PINs. If the token cannot be read, devicePINs is null
-			// and the foreach in CreateDebugToken throws.
-			CreateDebugToken(debugToken, GetDebugTokenDetails(debugToken).devicePINs);
+			// Reuses the existing token's PINs. A token that cannot be read is not renewed; its
+			// error is already logged.
+			BarDetails details = GetDebugTokenDetails(debugToken);
+			if (details.isValid)
+			{
+				CreateDebugToken(debugToken, details.devicePINs);
+			}
 		}
 
 		public static void UploadDebugToken() 
@@ -182,7 +186,7 @@ namespace UnityEditor.BB10
 				Debug.LogError(EditorGUIUtility.TextContent("PlayerSettings.BlackBerryTokenUploadInvalidArgsError").text);
 				return;
 			}
-			string response = ExecuteSystemProcess(deploy_exe, String.Format("-installDebugToken {0} -device {1} -password {2}", Path.GetFileName(PlayerSettings.BlackBerry.tokenPath), PlayerSettings.BlackBerry.deviceAddress, PlayerSettings.BlackBerry.devicePassword), Path.GetDirectoryName(PlayerSettings.BlackBerry.tokenPath), true, "Uploading Debug Token", "Uploading...");
+			string response = ExecuteSystemProcess(deploy_exe, String.Format("-installDebugToken \"{0}\" -device {1} -password {2}", Path.GetFileName(PlayerSettings.BlackBerry.tokenPath), PlayerSettings.BlackBerry.deviceAddress, PlayerSettings.BlackBerry.devicePassword), Path.GetDirectoryName(PlayerSettings.BlackBerry.tokenPath), true, "Uploading Debug Token", "Uploading...");
 			bool success = isValidResponse(response, true);
 			if (success)
 			{
@@ -218,12 +222,12 @@ namespace UnityEditor.BB10
 			{
 				// The RDK signature is applied before the author signature, and the author step
 				// runs only if the RDK step succeeded. Each step is tried up to NUM_RETRIES times.
-				signSuccess = ExecuteCommandWithRetries(signer_exe, String.Format("-cskpass {0} -storepass {0} {1} RDK", PlayerSettings.BlackBerry.cskPassword, installName), installDirectory, NUM_RETRIES);
+				signSuccess = ExecuteCommandWithRetries(signer_exe, String.Format("-cskpass {0} -storepass {0} \"{1}\" RDK", PlayerSettings.BlackBerry.cskPassword, installName), installDirectory, NUM_RETRIES);
 			}
 
 			if (signSuccess)
 			{
-				signSuccess = ExecuteCommandWithRetries(signer_exe, String.Format("-cskpass {0} -storepass {0} {1} author", PlayerSettings.BlackBerry.cskPassword, installName), installDirectory, NUM_RETRIES);
+				signSuccess = ExecuteCommandWithRetries(signer_exe, String.Format("-cskpass {0} -storepass {0} \"{1}\" author", PlayerSettings.BlackBerry.cskPassword, installName), installDirectory, NUM_RETRIES);
 			}
 			return signSuccess;
 		}
@@ -246,7 +250,7 @@ namespace UnityEditor.BB10
 		public static bool installBarPackage(string installName, string installDirectory)
 		{
 			string response = ExecuteSystemProcess(deploy_exe,
-				                  String.Format("-installApp -device {0} -password {1} -package {2} -devMode",
+				                  String.Format("-installApp -device {0} -password {1} -package \"{2}\" -devMode",
 					                  PlayerSettings.BlackBerry.deviceAddress, PlayerSettings.BlackBerry.devicePassword,
 					                  installName),
 				                  installDirectory);
@@ -256,7 +260,7 @@ namespace UnityEditor.BB10
 		public static bool launchBarPackage(string installName, string installDirectory)
 		{
 			string response = ExecuteSystemProcess(deploy_exe,
-				String.Format("-launchApp -device {0} -password {1} -package {2} -devMode",
+				String.Format("-launchApp -device {0} -password {1} -package \"{2}\" -devMode",
 					PlayerSettings.BlackBerry.deviceAddress, PlayerSettings.BlackBerry.devicePassword, installName),
 				installDirectory);
 			return isValidResponse(response, true);
@@ -297,7 +301,7 @@ namespace UnityEditor.BB10
 			TextReader reader = new StreamReader(path);
 			string currentLine;
 			// Reading stops at the first empty line as well as at end of file, so a SignerID after
-			// a blank line is never found. The reader is not disposed here.
+			// a blank line is never found.
 			while (!String.IsNullOrEmpty(currentLine = reader.ReadLine()))
 			{
 				string[] keyValue = currentLine.Split('=');
@@ -307,6 +311,7 @@ namespace UnityEditor.BB10
 					break;
 				}
 			}
+			reader.Close();
 			return author;
 		}
 
@@ -375,8 +380,13 @@ namespace UnityEditor.BB10
 		{
 			// A response counts as success if the tool printed "result::success", or, when
 			// acceptNoError is set, if it printed none of "Error", "error" or "failure". Every
-			// caller passes true, so empty output (including the empty string returned when the
-			// Java check fails) is treated as success. Failing output is logged in full.
+			// caller passes true, so empty output is treated as success; a tool that never ran
+			// because the Java check failed gives null, which is a failure. Failing output is
+			// logged in full.
+			if(output == null)
+			{
+				return false;
+			}
 			if(output.Contains("result::success"))
 			{
                 return true;
@@ -393,6 +403,7 @@ namespace UnityEditor.BB10
 		{
 			TextReader reader = new StreamReader(path);
 			string firstLine = reader.ReadToEnd();
+			reader.Close();
 
 			return firstLine.Contains("SignerID=RDK");
 		}
@@ -401,6 +412,7 @@ namespace UnityEditor.BB10
 		{
 			TextReader reader = new StreamReader(path);
 			string firstLine = reader.ReadToEnd();
+			reader.Close();
 			
 			return firstLine.Contains("SignerID=PBDT");
 		}
@@ -513,8 +525,8 @@ namespace UnityEditor.BB10
 
 		private static string ExecuteSystemProcess(string command, string args, string workingdir, bool displayProgress, string progressTitle, string progressInfo)
 		{
-			// Java is checked before every tool call. If it is missing, the error is logged and an
-			// empty string is returned, which isValidResponse accepts.
+			// Java is checked before every tool call. If it is missing, the error is logged and null
+			// is returned, which isValidResponse rejects.
 			if(CheckJava())
 			{
 				if(displayProgress)
@@ -545,7 +557,7 @@ namespace UnityEditor.BB10
 
 				return result;
 			}
-			return String.Empty;
+			return null;
 		}
 
 		private static string StringConcat(IEnumerable<string> strings)
@@ -648,7 +660,7 @@ namespace UnityEditor.BB10
 			window.pinList = new ArrayList();
 			if (File.Exists(window.tokenPath))
 			{
-				foreach (string str in BB10Utilities.GetDebugTokenDetails(window.tokenPath).devicePINs)
+				foreach (string str in BB10Utilities.GetDebugTokenDetails(window.tokenPath).devicePINs ?? new string[0])
 				{
 					window.pinList.Add(str);
 				}
