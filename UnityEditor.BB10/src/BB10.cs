@@ -40,9 +40,9 @@ namespace UnityEditor.BB10
 			// The packager runs in the token's own directory and gets only the file name, quoted so
 			// that a name with spaces stays one argument.
 			string response = ExecuteSystemProcess(packager_exe, "-listmanifest \""+Path.GetFileName(path)+"\"", Path.GetDirectoryName(path));
-			BarDetails teste = new BarDetails();
-			teste.isValid = isValidResponse(response, true);
-			if(teste.isValid)
+			BarDetails barDetails = new BarDetails();
+			barDetails.isValid = isValidResponse(response, true);
+			if(barDetails.isValid)
 			{
 				string[] details = response.Split('\n');
 				string[] labels = { "Package-Author", "Package-Type", "Package-Author-Id", "Debug-Token-Expiry-Date", "Debug-Token-Device-Id" };
@@ -73,30 +73,30 @@ namespace UnityEditor.BB10
 				}
 				if (found < labels.Length)
 				{
-					teste.isValid = false;
+					barDetails.isValid = false;
 					Debug.LogError(EditorGUIUtility.TextContent("PlayerSettings.BlackBerryTokenInvalidError").text);
 				}
-				if(teste.isValid)
+				if(barDetails.isValid)
 				{
-                    teste.authorName = results[0].Trim();
-                    teste.packageType = results[1].Trim();
-                    teste.authorId = results[2].Trim();
+                    barDetails.authorName = results[0].Trim();
+                    barDetails.packageType = results[1].Trim();
+                    barDetails.authorId = results[2].Trim();
                     // Keeps only the date from an ISO-style timestamp, e.g. "2014-01-31T12:00:00"
                     // gives "2014-01-31".
-                    teste.packageExpiration = results[3].Trim().Split('T')[0];
+                    barDetails.packageExpiration = results[3].Trim().Split('T')[0];
 
-                    teste.devicePINs = results[4].Split(',');
-                    for (int i = 0; i < teste.devicePINs.Length; i++)
+                    barDetails.devicePINs = results[4].Split(',');
+                    for (int i = 0; i < barDetails.devicePINs.Length; i++)
                     {
                         // Device IDs in the manifest are decimal and are turned into uppercase
                         // hex, which is the form the PIN list shows. For example "305419896"
                         // becomes "12345678". long.Parse throws on a non-numeric or empty entry,
                         // such as one left by a trailing comma.
-                        teste.devicePINs[i] = long.Parse(teste.devicePINs[i]).ToString("X");
+                        barDetails.devicePINs[i] = long.Parse(barDetails.devicePINs[i]).ToString("X");
                     }       
 				}
 			}
-			return teste;
+			return barDetails;
 		}
 
 		public static bool isSystemRegistered()
@@ -402,19 +402,19 @@ namespace UnityEditor.BB10
 		public static bool isValidRDKFile(string path) 
 		{
 			TextReader reader = new StreamReader(path);
-			string firstLine = reader.ReadToEnd();
+			string contents = reader.ReadToEnd();
 			reader.Close();
 
-			return firstLine.Contains("SignerID=RDK");
+			return contents.Contains("SignerID=RDK");
 		}
 
 		public static bool isValidPDBTFile(string path) 
 		{
 			TextReader reader = new StreamReader(path);
-			string firstLine = reader.ReadToEnd();
+			string contents = reader.ReadToEnd();
 			reader.Close();
 			
-			return firstLine.Contains("SignerID=PBDT");
+			return contents.Contains("SignerID=PBDT");
 		}
 
 		/// <summary>
@@ -455,7 +455,7 @@ namespace UnityEditor.BB10
 
 		private static void PrepareToolPaths()
 		{
-			string deploy_path = Path.Combine(Path.Combine(BuildPipeline.GetBuildToolsDirectory(BuildTarget.BB10), "blackberry-tools"), "bin");
+			string tools_path = Path.Combine(Path.Combine(BuildPipeline.GetBuildToolsDirectory(BuildTarget.BB10), "blackberry-tools"), "bin");
 			packager_exe = "blackberry-nativepackager";
 			deploy_exe = "blackberry-deploy";
 			signer_exe = "blackberry-signer";
@@ -471,11 +471,11 @@ namespace UnityEditor.BB10
 				keytool_exe = keytool_exe + ".bat";
 				tokenrequest_exe = tokenrequest_exe + ".bat";
 			}
-			packager_exe = Path.Combine(deploy_path, packager_exe);
-			deploy_exe = Path.Combine(deploy_path, deploy_exe);
-			signer_exe = Path.Combine(deploy_path, signer_exe);
-			keytool_exe = Path.Combine(deploy_path, keytool_exe);
-			tokenrequest_exe = Path.Combine(deploy_path, tokenrequest_exe);
+			packager_exe = Path.Combine(tools_path, packager_exe);
+			deploy_exe = Path.Combine(tools_path, deploy_exe);
+			signer_exe = Path.Combine(tools_path, signer_exe);
+			keytool_exe = Path.Combine(tools_path, keytool_exe);
+			tokenrequest_exe = Path.Combine(tools_path, tokenrequest_exe);
 		}
 
 		private static bool CheckJava()
@@ -651,7 +651,7 @@ namespace UnityEditor.BB10
 		public static void Show(string path)
 		{
 			// Reuses an open token window if there is one, so only one is shown at a time.
-			BB10DebugTokenWindow[] windows = (BB10DebugTokenWindow[])(object)Resources.FindObjectsOfTypeAll(typeof(BB10DebugTokenWindow));
+			BB10DebugTokenWindow[] windows = (BB10DebugTokenWindow[])Resources.FindObjectsOfTypeAll(typeof(BB10DebugTokenWindow));
 			BB10DebugTokenWindow window = (windows.Length > 0) ? windows[0] : ScriptableObject.CreateInstance<BB10DebugTokenWindow>();
 			window.tokenPath = path;
 			window.message = GUIContent.none;
@@ -843,7 +843,7 @@ namespace UnityEditor.BB10
 	{
 		public static void ShowWindow()
 		{
-			BB10UnregisterWarningWindow[] windows = (BB10UnregisterWarningWindow[])(object)Resources.FindObjectsOfTypeAll(typeof(BB10UnregisterWarningWindow));
+			BB10UnregisterWarningWindow[] windows = (BB10UnregisterWarningWindow[])Resources.FindObjectsOfTypeAll(typeof(BB10UnregisterWarningWindow));
 			BB10UnregisterWarningWindow window = (windows.Length > 0) ? windows[0] : ScriptableObject.CreateInstance<BB10UnregisterWarningWindow>();
 
 			if (windows.Length > 0)
