@@ -57,7 +57,7 @@ namespace UnityEditor.iOS
             Stop(srcPort, destPort);
 
             var buildToolsDir = BuildPipeline.GetBuildToolsDirectory(BuildTarget.iOS);
-            var toolPath = Path.Combine(buildToolsDir, "OSX/" + "unityiproxy");
+            var toolPath = Path.Combine(buildToolsDir, "OSX/" + kIProxyName);
             var processInfo = new ProcessStartInfo(toolPath, srcPort + " " + destPort);
             var process = new Process();
             processInfo.UseShellExecute = false;
